@@ -18,13 +18,9 @@ namespace Enterprise.ServiceCommon.Logging
             Trace.LogUsage(message);
         }
 
-        /// <summary>
-        /// Warnings go to the usage log, since this method passes them to LogUsage, not a separate
-        /// warning level.
-        /// </summary>
         public static void LogWarning(string message)
         {
-            Trace.LogUsage(message);
+            Trace.LogWarning(message);
         }
 
         public static void LogError(String message, Exception exception)
