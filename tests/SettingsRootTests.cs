@@ -76,7 +76,7 @@ namespace Enterprise.ServiceCommon.Tests
         }
 
         [Fact]
-        public void SpeechKit_LanguagesAndFolderOnlyWhenBothSwitchesAreOn()
+        public void GetSpeechKitSRSettings_LanguagesOnlyWhenBothSwitchesAreOn()
         {
             var retriever = new SEERootSettingsRetriever(_root);
 
@@ -88,6 +88,13 @@ namespace Enterprise.ServiceCommon.Tests
                 Array.ConvertAll(alice.SpeechKitSRAllowedLanguageAndTopicItems, i => i.ID + ":" + i.LanguageDisplayedName + ":" + i.TopicName));
             Assert.False(erin.IsSpeechKitSREnabledForUser);
             Assert.Empty(erin.SpeechKitSRAllowedLanguageAndTopicItems);
+        }
+
+        [Fact]
+        public void GetSpeechKitBackgroundSROutputFolderPath_LowerCasedOnlyWhenBothSwitchesAreOn()
+        {
+            var retriever = new SEERootSettingsRetriever(_root);
+
             Assert.Equal("/data/sr output", retriever.GetSpeechKitBackgroundSROutputFolderPath("alice", default(Role)));
             Assert.Null(retriever.GetSpeechKitBackgroundSROutputFolderPath("erin", default(Role)));
         }
