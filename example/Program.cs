@@ -55,18 +55,19 @@ namespace Example
                 }
             }
 
+            var role = default(Zentevik.GALNENIA.SpeechExec.Shared.enWorklistUserRoleEnum);
             var settings = new SEERootSettingsRetriever(SettingsRoot, "alice");
             Console.WriteLine("Settings of alice in {0}:", SettingsRoot);
             Console.WriteLine("  Group: {0}, AD synchronization: {1}, licence server: {2}:{3}", settings.GetInitializedUsersEnterpriseGroupName(),
                 settings.GetIsADSynchronizationEnabled(), settings.GetEMSLicenseServerAddress(), settings.GetEMSLicenseServerPort());
-            Console.WriteLine("  Group definition file: {0}", settings.GetGroupDefinitionFilePath("alice", default(Zentevik.GALNENIA.SpeechExec.Shared.enWorklistUserRoleEnum)));
-            var speechService = settings.GetSpeechServiceSettings("alice", default(Zentevik.GALNENIA.SpeechExec.Shared.enWorklistUserRoleEnum));
+            Console.WriteLine("  Group definition file: {0}", settings.GetGroupDefinitionFilePath("alice", role));
+            var speechService = settings.GetSpeechServiceSettings("alice", role);
             Console.WriteLine("  Speech service: enabled {0}, {1}, TS {2}, multi-speaker TS {3}, SR {4}, languages {5}", speechService.IsSpeechServiceEnabled,
                 speechService.SpeechServiceUrl, speechService.IsTSEnabled, speechService.IsMultiSpeakerTSEnabled, speechService.IsSREnabled, string.Join(", ", speechService.AllowedSRLanguageCodes));
-            var speechKit = settings.GetSpeechKitSRSettings("alice", default(Zentevik.GALNENIA.SpeechExec.Shared.enWorklistUserRoleEnum));
+            var speechKit = settings.GetSpeechKitSRSettings("alice", role);
             Console.WriteLine("  SpeechKit SR: enabled {0}, {1}", speechKit.IsSpeechKitSREnabledForUser,
                 string.Join(", ", speechKit.SpeechKitSRAllowedLanguageAndTopicItems.Select(i => i.ID + " (" + i.LanguageDisplayedName + ", " + i.TopicName + ")")));
-            Console.WriteLine("  Background SR output folder: {0}", settings.GetSpeechKitBackgroundSROutputFolderPath("alice", default(Zentevik.GALNENIA.SpeechExec.Shared.enWorklistUserRoleEnum)));
+            Console.WriteLine("  Background SR output folder: {0}", settings.GetSpeechKitBackgroundSROutputFolderPath("alice", role));
             Console.WriteLine();
 
             Console.WriteLine("Master-data connection string:");
