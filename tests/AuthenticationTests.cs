@@ -23,7 +23,7 @@ namespace Enterprise.ServiceCommon.Tests
 
     /// <summary>
     /// Directory.xml beside the tests: alice is in Radiology, tom in Typists, a member of
-    /// Radiology, bob in Billing. Tests.AllowedGroups names Radiology.
+    /// Radiology, bob in Billing. Tests.AllowedGroups names Radiology, Tests.BillingGroups Billing.
     /// </summary>
     public class AuthenticationTests
     {
@@ -92,11 +92,16 @@ namespace Enterprise.ServiceCommon.Tests
         public void AuthorizeWithGroupNames_LetsMembersOfAllowedGroupsThrough()
         {
             var filter = new AuthorizeWithGroupNamesAttribute("Tests.AllowedGroups");
+            var billing = new AuthorizeWithGroupNamesAttribute("Tests.BillingGroups");
 
             Assert.Equal(HttpStatusCode.OK, Send(filter, new DomainIdentity(@"CORP\alice")));
             Assert.Equal(HttpStatusCode.OK, Send(filter, new DomainIdentity(@"CORP\tom")));
             Assert.Equal(HttpStatusCode.Unauthorized, Send(filter, new DomainIdentity(@"CORP\bob")));
             Assert.Equal(HttpStatusCode.Unauthorized, Send(filter, WindowsIdentity.GetAnonymous()));
+
+            // Each attribute checks its own groups, whichever was built last.
+            Assert.Equal(HttpStatusCode.OK, Send(billing, new DomainIdentity(@"CORP\bob")));
+            Assert.Equal(HttpStatusCode.Unauthorized, Send(billing, new DomainIdentity(@"CORP\alice")));
         }
 
         [Fact]

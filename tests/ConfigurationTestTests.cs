@@ -6,7 +6,7 @@ using Enterprise.ServiceCommon.ConfigurationTest;
 using Newtonsoft.Json;
 using Xunit;
 
-// Tests share the trace listener, the current HttpContext and the filters' static group list.
+// Tests share the trace listener and the current HttpContext.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace Enterprise.ServiceCommon.Tests

@@ -15,17 +15,15 @@ namespace Enterprise.ServiceCommon.Authentication
     public class AuthorizeWithGroupNamesAttribute : SecureModeAccessFilterAttribute
     {
         /// <summary>
-        /// Allowed SIDs per domain, kept for the process lifetime; group changes in the directory
-        /// take effect only after a restart.
+        /// This filter's allowed SIDs per domain, kept for the filter's lifetime; group changes in
+        /// the directory take effect only after a restart.
         /// </summary>
-        static ConcurrentDictionary<string, HashSet<string>> _SIDCache = new ConcurrentDictionary<string, HashSet<string>>();
+        ConcurrentDictionary<string, HashSet<string>> _SIDCache = new ConcurrentDictionary<string, HashSet<string>>();
       
 
         public AuthorizeWithGroupNamesAttribute(string appSettingName)
         {
             Trace.LogEnterC("", "", ".ctor");
-            // Overwrites the shared static list, so every filter instance uses the list from the
-            // last-built attribute.
             _AllowedGroupNameList = GetGroupsFromWebConfig(appSettingName);
         }
 

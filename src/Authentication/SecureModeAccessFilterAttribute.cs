@@ -19,10 +19,9 @@ namespace Enterprise.ServiceCommon.Authentication
     public abstract class SecureModeAccessFilterAttribute : AuthorizationFilterAttribute
     {
         /// <summary>
-        /// Static, so the list is shared by every instance; the last constructor to set it wins for
-        /// all filters.
+        /// The groups that this filter instance allows.
         /// </summary>
-        protected static IEnumerable<string> _AllowedGroupNameList;
+        protected IEnumerable<string> _AllowedGroupNameList;
 
         /// <summary>
         /// Returns the group SIDs that grant access in the given domain.
@@ -35,7 +34,7 @@ namespace Enterprise.ServiceCommon.Authentication
         public SecureModeAccessFilterAttribute()
         {
             Trace.LogEnterC("", "", ".ctor");
-            // Keeps a list already set by another instance; only sets an empty one if none exists.
+            // Starts with an empty list; a derived constructor may set its own.
             if (_AllowedGroupNameList == null)
             {
                 _AllowedGroupNameList = new List<string>();
