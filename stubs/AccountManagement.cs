@@ -16,7 +16,7 @@ namespace System.DirectoryServices.AccountManagement
         Domain = 1
     }
 
-    public class PrincipalContext
+    public class PrincipalContext : IDisposable
     {
         internal XElement Directory { get; private set; }
 
@@ -34,6 +34,14 @@ namespace System.DirectoryServices.AccountManagement
             {
                 throw new InvalidOperationException("The server could not be contacted: no domain controller for " + name);
             }
+        }
+
+        /// <summary>
+        /// Lets go of the directory, as the real context closes its connection.
+        /// </summary>
+        public void Dispose()
+        {
+            Directory = null;
         }
 
         private bool IsOwnDomain(string domainName)
@@ -62,7 +70,7 @@ namespace System.DirectoryServices.AccountManagement
         }
     }
 
-    public abstract class Principal
+    public abstract class Principal : IDisposable
     {
         protected PrincipalContext Context { get; private set; }
         protected XElement Entry { get; private set; }
@@ -91,6 +99,10 @@ namespace System.DirectoryServices.AccountManagement
             return new PrincipalSearchResult<Principal>(Context.Directory.Elements("Group")
                 .Where(g => Members(g).Contains(Name, StringComparer.OrdinalIgnoreCase))
                 .Select(g => new GroupPrincipal(Context, g)));
+        }
+
+        public void Dispose()
+        {
         }
 
         protected static IEnumerable<string> Members(XElement group)
@@ -136,7 +148,7 @@ namespace System.DirectoryServices.AccountManagement
         }
     }
 
-    public class PrincipalSearchResult<T> : IEnumerable<T>
+    public class PrincipalSearchResult<T> : IEnumerable<T>, IDisposable
     {
         private readonly List<T> _results;
 
@@ -148,6 +160,10 @@ namespace System.DirectoryServices.AccountManagement
         public IEnumerator<T> GetEnumerator()
         {
             return _results.GetEnumerator();
+        }
+
+        public void Dispose()
+        {
         }
 
         IEnumerator IEnumerable.GetEnumerator()

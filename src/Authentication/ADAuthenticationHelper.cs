@@ -83,24 +83,27 @@ namespace Enterprise.ServiceCommon.Authentication
 
                 // Looks the user up in the current domain; any lookup failure falls back to the
                 // Windows account name.
-                UserPrincipal user = UserPrincipal.FindByIdentity(new PrincipalContext(ContextType.Domain), userName);
-                if (user != null)
+                using (PrincipalContext principalContext = new PrincipalContext(ContextType.Domain))
+                using (UserPrincipal user = UserPrincipal.FindByIdentity(principalContext, userName))
                 {
-                    string displayName = user.DisplayName;
-                    // A blank display name falls back to the account name so callers never get an
-                    // empty friendly name while an account name exists.
-                    if (string.IsNullOrWhiteSpace(displayName))
+                    if (user != null)
                     {
-                        return GetWindowsUserName();
+                        string displayName = user.DisplayName;
+                        // A blank display name falls back to the account name so callers never get an
+                        // empty friendly name while an account name exists.
+                        if (string.IsNullOrWhiteSpace(displayName))
+                        {
+                            return GetWindowsUserName();
+                        }
+                        else
+                        {
+                            return displayName;
+                        }
                     }
                     else
                     {
-                        return displayName;
+                        return GetWindowsUserName();
                     }
-                }
-                else
-                {
-                    return GetWindowsUserName();
                 }
             }
             catch (Exception ex)

@@ -35,27 +35,31 @@ namespace Enterprise.ServiceCommon.Authentication
             return _SIDCache.GetOrAdd(domainName, d =>
             {
                 var sidList = new HashSet<string>();
-                PrincipalContext pc = new PrincipalContext(ContextType.Domain, d);
-                if (pc == null)
+                using (PrincipalContext pc = new PrincipalContext(ContextType.Domain, d))
                 {
-                    return sidList;
-                }
-
-                if (allowedGroups != null && allowedGroups.Count() > 0)
-                {
-                    foreach (string group in allowedGroups)
+                    if (pc == null)
                     {
-                        // Groups not found in the domain are skipped silently.
-                        GroupPrincipal gp = GroupPrincipal.FindByIdentity(pc, group);
-                        if (gp != null)
+                        return sidList;
+                    }
+
+                    if (allowedGroups != null && allowedGroups.Count() > 0)
+                    {
+                        foreach (string group in allowedGroups)
                         {
-                            AddGroupSIDs(sidList, gp, true);
+                            // Groups not found in the domain are skipped silently.
+                            using (GroupPrincipal gp = GroupPrincipal.FindByIdentity(pc, group))
+                            {
+                                if (gp != null)
+                                {
+                                    AddGroupSIDs(sidList, gp, true);
+                                }
+                            }
                         }
                     }
-                }
-                else
-                {
-                    Trace.LogError("No groups are allowed to use for authorization!", null);
+                    else
+                    {
+                        Trace.LogError("No groups are allowed to use for authorization!", null);
+                    }
                 }
                 return sidList;
             });

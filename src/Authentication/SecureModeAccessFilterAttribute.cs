@@ -100,30 +100,34 @@ namespace Enterprise.ServiceCommon.Authentication
 
                 // Only the user's direct groups are returned; nested membership is covered by the
                 // allowed set including member groups one level down.
-                PrincipalSearchResult<Principal> groupsForCurrentUser = UserPrincipal.FindByIdentity(new PrincipalContext(ContextType.Domain, domainName), userName).GetGroups();
-                Trace.LogC("Successfully queried AD groups for user " + userName, "IsAccessAllowed");
-                HashSet<string> allowedSIDs = GetAllowedSIDs(domainName, _AllowedGroupNameList);
+                using (PrincipalContext principalContext = new PrincipalContext(ContextType.Domain, domainName))
+                using (UserPrincipal userPrincipal = UserPrincipal.FindByIdentity(principalContext, userName))
+                using (PrincipalSearchResult<Principal> groupsForCurrentUser = userPrincipal.GetGroups())
+                {
+                    Trace.LogC("Successfully queried AD groups for user " + userName, "IsAccessAllowed");
+                    HashSet<string> allowedSIDs = GetAllowedSIDs(domainName, _AllowedGroupNameList);
                
-                // Grants access on the first shared SID; the comparison is on SID strings, so
-                // renamed groups still match.
-                foreach (var groupOfUser in groupsForCurrentUser)
-                {
-                    if (allowedSIDs.Contains(groupOfUser.Sid.ToString()))
+                    // Grants access on the first shared SID; the comparison is on SID strings, so
+                    // renamed groups still match.
+                    foreach (var groupOfUser in groupsForCurrentUser)
                     {
-                        return true;
+                        if (allowedSIDs.Contains(groupOfUser.Sid.ToString()))
+                        {
+                            return true;
+                        }
                     }
-                }
 
-                // Dumps both sides to the debug log so a denial can be diagnosed.
-                Trace.LogDebug("Groups of user " + currentUserIdentity.Name);
-                foreach (var groupOfUser in groupsForCurrentUser)
-                {
-                    Trace.LogDebug(groupOfUser.Sid + " " + groupOfUser.Name);
-                }
-                Trace.LogDebug("Allowed:");
-                foreach (var groupSID in allowedSIDs)
-                {
-                    Trace.LogDebug(groupSID);
+                    // Dumps both sides to the debug log so a denial can be diagnosed.
+                    Trace.LogDebug("Groups of user " + currentUserIdentity.Name);
+                    foreach (var groupOfUser in groupsForCurrentUser)
+                    {
+                        Trace.LogDebug(groupOfUser.Sid + " " + groupOfUser.Name);
+                    }
+                    Trace.LogDebug("Allowed:");
+                    foreach (var groupSID in allowedSIDs)
+                    {
+                        Trace.LogDebug(groupSID);
+                    }
                 }
             }
             catch (Exception ex)
