@@ -168,19 +168,27 @@ namespace Zentevik.GALNENIA.SpeechExec
         }
 
         /// <summary>
-        /// Writes the banner at most once per process, guarded by the shared flag that is set
-        /// before writing. The banner is logged as Fatal so that no configured level filters it
-        /// out.
+        /// Guards the check and set of the shared banner flag.
+        /// </summary>
+        private static readonly object m_StartupInfoLock = new object();
+
+        /// <summary>
+        /// Writes the banner at most once per process, guarded by the shared flag that is checked
+        /// and set under a lock before writing. The banner is logged as Fatal so that no configured
+        /// level filters it out.
         /// </summary>
         private static void innerLogStartupInfo()
         {
-            if (StartupTimeLogFlag.AssemblyInfoHasBeenLogged == true)
+            lock (m_StartupInfoLock)
             {
-                return;
-            }
+                if (StartupTimeLogFlag.AssemblyInfoHasBeenLogged == true)
+                {
+                    return;
+                }
 
-            Zentevik.GALNENIA.SpeechExec.Internal.SELogging.StartupTimeLogFlag.AssemblyInfoHasBeenLogged = true; // Assembly Info will always get logged
-            ModuleLogger?.Fatal(m_sStartupInfo); // should not be turned off, so fatal.
+                Zentevik.GALNENIA.SpeechExec.Internal.SELogging.StartupTimeLogFlag.AssemblyInfoHasBeenLogged = true; // Assembly Info will always get logged
+                ModuleLogger?.Fatal(m_sStartupInfo); // should not be turned off, so fatal.
+            }
         }
 
         /// <summary>
