@@ -174,11 +174,16 @@ namespace Zentevik.GALNENIA.SpeechExec
 
         /// <summary>
         /// Writes the banner at most once per process, guarded by the shared flag that is checked
-        /// and set under a lock before writing. The banner is logged as Fatal so that no configured
-        /// level filters it out.
+        /// again and set under a lock before writing, so that once it is set no log call takes the
+        /// lock. The banner is logged as Fatal so that no configured level filters it out.
         /// </summary>
         private static void innerLogStartupInfo()
         {
+            if (StartupTimeLogFlag.AssemblyInfoHasBeenLogged == true)
+            {
+                return;
+            }
+
             lock (m_StartupInfoLock)
             {
                 if (StartupTimeLogFlag.AssemblyInfoHasBeenLogged == true)
