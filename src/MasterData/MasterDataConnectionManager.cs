@@ -1,7 +1,6 @@
 using Zentevik.GALNENIA.SpeechExec;
 using System;
 using System.Collections.Generic;
-using System.Collections.Specialized;
 using System.Configuration;
 using System.Linq;
 using System.Text;
@@ -38,7 +37,6 @@ namespace Enterprise.ServiceCommon.MasterData
         {
             Trace.LogEnter("MasterDataConnectionManager", "BuildConnectionString");
 
-            NameValueCollection appSettings = ConfigurationManager.AppSettings;
             string dataSource = ReadAndValidateSQLConnectionSetting(dbConfigSettingPrefix+ ".MSSQL.Server");
             string initialCatalog = ReadAndValidateSQLConnectionSetting(dbConfigSettingPrefix + ".MSSQL.Database");
 
@@ -78,8 +76,7 @@ namespace Enterprise.ServiceCommon.MasterData
             // The metadata paths name the embedded model resources and must match the model's
             // resource names; the provider part is wrapped in escaped quotes because it holds its
             // own semicolons.
-            string connectionString = @"metadata=res://*/MasterData.Model.MasterDataDB.csdl|res://*/MasterData.Model.MasterDataDB.ssdl|res://*/MasterData.Model.MasterDataDB.msl;provider=System.Data.SqlClient;provider connection string=""data source=" + dataSource + ";initial catalog=" + initialCatalog + ";" + (useSQLAuthentication ? sqlAuthString : windowsAuthString) + ";MultipleActiveResultSets=True;App=EntityFramework\"";
-            return connectionString;
+            return @"metadata=res://*/MasterData.Model.MasterDataDB.csdl|res://*/MasterData.Model.MasterDataDB.ssdl|res://*/MasterData.Model.MasterDataDB.msl;provider=System.Data.SqlClient;provider connection string=""data source=" + dataSource + ";initial catalog=" + initialCatalog + ";" + (useSQLAuthentication ? sqlAuthString : windowsAuthString) + ";MultipleActiveResultSets=True;App=EntityFramework\"";
         }
 
         /// <summary>
@@ -120,8 +117,7 @@ namespace Enterprise.ServiceCommon.MasterData
                 throw new ArgumentException("settingName cannot be empty or null!");
             }
 
-            string settingValue = null;
-            settingValue = ConfigurationManager.AppSettings[settingName];
+            string settingValue = ConfigurationManager.AppSettings[settingName];
 
             if (!string.IsNullOrWhiteSpace(settingValue) && !placeholderValues.Contains(settingValue))
             {
