@@ -4,7 +4,6 @@ using Zentevik.GALNENIA.SpeechExec;
 
 using System;
 using System.Collections.Generic;
-using System.Linq;
 
 using PSPSEShared = Zentevik.GALNENIA.SpeechExec.Shared;
 using PSPSEGroupSettings = Zentevik.GALNENIA.SpeechExec.Common.GroupSettings;
@@ -25,8 +24,7 @@ namespace Enterprise.ServiceCommon
         
         /// <summary>
         /// The order matters: the app type and common registry settings are set up before the group
-        /// settings manager is built. Per the existing note, construction otherwise fails for TT
-        /// apps.
+        /// settings manager is built, as its construction otherwise fails for TT apps.
         /// </summary>
         public SEERootSettingsRetriever(string seeRoot, string userName = "", PSPSEShared.enWorklistUserRoleEnum userRole = default(PSPSEShared.enWorklistUserRoleEnum))
         {
@@ -159,7 +157,7 @@ namespace Enterprise.ServiceCommon
                     {
                         List<PSPSECommonUtility.SpeechKitLanguageAndTopicCombinedItem> speechKitLanguageAndTopicCombinedItems = PSPSECommonUtility.SpeechKitProfileHelper.GetSpeechKitLanguageAndTopicsAsCombinedList(speechKitLanguageAndTopics);
 
-                        speechKitLanguageAndTopicCombinedItems.ToList().ForEach(item =>
+                        speechKitLanguageAndTopicCombinedItems.ForEach(item =>
                         {
                             speechKitSRAllowedLanguageAndTopicItems.Add(new SpeechKitSRAllowedLanguageAndTopicItem()
                             {
@@ -171,13 +169,11 @@ namespace Enterprise.ServiceCommon
                     }
                 }
 
-                SpeechKitSRSettings speechKitSRSettings = new SpeechKitSRSettings()
+                return new SpeechKitSRSettings()
                 {
                     IsSpeechKitSREnabledForUser = isSpeechKitSREnabledForUser,
                     SpeechKitSRAllowedLanguageAndTopicItems = speechKitSRAllowedLanguageAndTopicItems.ToArray()
                 };
-
-                return speechKitSRSettings;
             }
             catch (Exception ex)
             {
